@@ -32,7 +32,7 @@ namespace FastBitmap
             
 
             int[] xoffset = new int[this.Width];
-            int[] yoffset = new int[this.Height];
+            long[] yoffset = new long[this.Height];
 
             for (int i = 0; i < this.Width;i++)
             {
@@ -43,7 +43,7 @@ namespace FastBitmap
             // image.
             for (int y = 0; y < this.Height;y++)
             {
-                yoffset[y] = (int)pb + ((int)((double)y * y_multiplier) * source.Width * sizeof(PixelData));
+                yoffset[y] = (long)pb + ((int)((double)y * y_multiplier) * source.Width * sizeof(PixelData));
             }
 
             int xval = this.Width;
@@ -52,7 +52,7 @@ namespace FastBitmap
             for (int j = 0; j < yval; j++)
             {
                 
-                int offset = yoffset[j];
+                long offset = yoffset[j];
                 for (int i = 0; i < xval; i++)
                 {
                     
@@ -188,6 +188,8 @@ namespace FastBitmap
             // Leaves the bitmap locked; GetNextPixel unlocks it after the last pixel.
             this.LockBitmap();
             pCurrentPixel = (PixelData *) pBase;
+            xLocation = 0;
+            yLocation = 0;
         }
         /// <summary>
         /// Initialize CurrentPixel, specifying coordinates
@@ -205,6 +207,8 @@ namespace FastBitmap
 
             }
             this.pCurrentPixel = this[x, y];
+            xLocation = x;
+            yLocation = y;
         }
 
         // Conceptually similar to STL iteration

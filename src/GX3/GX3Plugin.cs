@@ -35,7 +35,7 @@ namespace GX3
             // A missing registry is tolerated on unload.
             if (reg!=null)
             {
-                reg.UnRegister(typeof(GX3Plugin));
+                reg.UnRegister(typeof(GXDriver));
             }
         }
 
