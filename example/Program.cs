@@ -26,7 +26,7 @@ class Program
             AbstractGraphicDisplay display = (AbstractGraphicDisplay)Activator.CreateInstance(driver.Key);
             display.OpenDisplay();
             display.SetBacklight(int.Parse(args[2]), int.Parse(args[3]), int.Parse(args[4]));
-            using (Bitmap picture = new Bitmap(args[0]))
+            using (Bitmap picture = new Bitmap(Image.FromFile(args[0])))
             using (Bitmap frame = new Bitmap(display.Width, display.Height))
             {
                 new FastBitmap.FastBitmap(frame).DrawBitmap(picture);
