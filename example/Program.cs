@@ -20,7 +20,7 @@ class Program
 
         // The GX device's interface class, as GX3.GXDriver watches it.
         DeviceInterfaces.Plug(new Guid("{2C9213E2-AC26-485c-8E26-0C3221353407}"), args[1]);
-        foreach (KeyValuePair<Type, string> driver in new List<KeyValuePair<Type, string>>(registry.Drivers))
+        foreach (KeyValuePair<Type, string> driver in registry.Drivers)
         {
             Console.WriteLine("Driver: " + driver.Value);
             AbstractGraphicDisplay display = (AbstractGraphicDisplay)Activator.CreateInstance(driver.Key);
