@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using FastBitmap;
 using GarleVio.Tools;
@@ -57,6 +58,7 @@ public unsafe class BitmapTests
             int[] reds = new int[6];
             for (int i = 0; i < 6; i++) reds[i] = fb.GetNextPixel()->red;
             Assert.Equal(new[] { 0, 10, 20, 1, 11, 21 }, reds);
+            Assert.True(fb.GetNextPixel() == null);
         }
 
         fb.LockBitmap();
@@ -65,7 +67,17 @@ public unsafe class BitmapTests
         int[] rest = new int[5];
         for (int i = 0; i < 5; i++) rest[i] = fb.GetNextPixel()->red;
         Assert.Equal(new[] { 10, 20, 1, 11, 21 }, rest);
+        Assert.True(fb.GetNextPixel() == null);
         Assert.Throws<InvalidOperationException>(() => fb.InitCurrentPixel(0, 0));
+
+        // The last pixel is handed out while still locked, so what is written to it is kept.
+        Bitmap rgb = new Bitmap(2, 1, PixelFormat.Format24bppRgb);
+        fb = new FastBitmap.FastBitmap(rgb);
+        fb.InitCurrentPixel();
+        fb.GetNextPixel();
+        fb.GetNextPixel()->red = 99;
+        Assert.True(fb.GetNextPixel() == null);
+        Assert.Equal(99, rgb.GetPixel(1, 0).R);
     }
 
     [Fact]

@@ -185,7 +185,7 @@ namespace FastBitmap
         /// </summary>
         public unsafe void InitCurrentPixel()
         {
-            // Leaves the bitmap locked; GetNextPixel unlocks it after the last pixel.
+            // Leaves the bitmap locked; GetNextPixel unlocks it on the call after the last pixel.
             this.LockBitmap();
             pCurrentPixel = (PixelData *) pBase;
             xLocation = 0;
@@ -221,6 +221,13 @@ namespace FastBitmap
         {
             // Store pointer to return
             PixelData* p = pCurrentPixel;
+
+            // The call after the last pixel unlocks the bitmap and returns null.
+            if (yLocation == size.Y)
+            {
+                this.UnlockBitmap();
+                return null;
+            }
             
             // At the end of a row, moves to the start of the next row through the indexer instead
             // of incrementing.
@@ -228,11 +235,9 @@ namespace FastBitmap
             {
                 xLocation = 0;
                 yLocation++;
-                // After the last row the bitmap is unlocked, so pointers returned from here on no
-                // longer point into locked memory.
+                // The last pixel is returned while the bitmap is still locked.
                 if (yLocation == size.Y)
                 {
-                    this.UnlockBitmap();
                     return pCurrentPixel;
                 }
                 else
