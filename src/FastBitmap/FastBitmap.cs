@@ -26,7 +26,7 @@ namespace FastBitmap
 
             // Source pixels per destination pixel. A 480-wide source drawn into 240 gives 2.0, so
             // destination column 3 reads source column 6, at byte offset 24.
-            double x_multiplyer = (double)source.Width / (double)this.Width;
+            double x_multiplier = (double)source.Width / (double)this.Width;
             double y_multiplier = (double)source.Height / (double)this.Height;
 
             
@@ -36,7 +36,7 @@ namespace FastBitmap
 
             for (int i = 0; i < this.Width;i++)
             {
-                xoffset[i] = (int)((double)i * x_multiplyer) * sizeof(PixelData);
+                xoffset[i] = (int)((double)i * x_multiplier) * sizeof(PixelData);
             }
 
             // Row start addresses use Width × 4 as the stride, which is the row length of a 32bpp
@@ -81,7 +81,7 @@ namespace FastBitmap
         /// <summary>
         /// Row stride in bytes, set by LockBitmap; the indexer depends on it.
         /// </summary>
-        private int width;
+        private int stride;
 
 
         // The BitmapData class allows us to access the width member of the class, but
@@ -263,7 +263,7 @@ namespace FastBitmap
             {
 
                 // Valid only while locked; x and y are not bounds-checked.
-                return (PixelData *) (pBase + (y * width) + (x * sizeof(PixelData)));
+                return (PixelData *) (pBase + (y * stride) + (x * sizeof(PixelData)));
             }
             
         }
@@ -285,10 +285,10 @@ namespace FastBitmap
 
             // Four bytes per pixel always gives a multiple of 4, so the rounding below never
             // changes it; 240 pixels give 960 bytes.
-            width = (int)(bounds.Width) * sizeof(PixelData);
-            if (width % 4 != 0)
+            stride = (int)(bounds.Width) * sizeof(PixelData);
+            if (stride % 4 != 0)
             {
-                width = 4 * ((width / 4) + 1);
+                stride = 4 * ((stride / 4) + 1);
 
             }
             //Lock the bitmap's bits.  

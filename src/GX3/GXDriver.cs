@@ -100,7 +100,7 @@ namespace GX3
             int width = b.Width;
 
             //Get one monochrome bitmap buffer from a second class.
-			byte[] bar = Buffers.GetMonochromeBuffer(b);
+			byte[] pixels = Buffers.GetMonochromeBuffer(b);
 			
             //Calculate the length of the outgoing byte array.
             int len = width * (b.Height / 8);
@@ -110,15 +110,15 @@ namespace GX3
 
             //I cannot find a faster way to pack monochrome bit data.  Memory data is handled in MSB format.
             //The array that has been created is an 8x smaller array that is simply a packed version of the larger.
-            for (int i = 0; i < bar.Length; i++)
+            for (int i = 0; i < pixels.Length; i++)
             {
 				//Locate the current target byte
 				int cell = i/8;
 				//Locate target bit
 				int bit = i %8;
 				
-	            // bar holds one byte per pixel; any nonzero value sets the bit.
-	            if (bar[i] !=0)
+	            // pixels holds one byte per pixel; any nonzero value sets the bit.
+	            if (pixels[i] !=0)
 				{
 					// Most significant bit first: pixel 10 sets byte 1 with mask 0x20. A 240×64
 					// frame packs into 1920 bytes.
