@@ -26,8 +26,8 @@ namespace FastBitmap
 
             // Source pixels per destination pixel. A 480-wide source drawn into 240 gives 2.0, so
             // destination column 3 reads source column 6, at byte offset 24.
-            double x_multiplier = (double)source.Width / (double)this.Width;
-            double y_multiplier = (double)source.Height / (double)this.Height;
+            double x_multiplier = (double)source.Width / this.Width;
+            double y_multiplier = (double)source.Height / this.Height;
 
             
 
@@ -36,24 +36,21 @@ namespace FastBitmap
 
             for (int i = 0; i < this.Width;i++)
             {
-                xoffset[i] = (int)((double)i * x_multiplier) * sizeof(PixelData);
+                xoffset[i] = (int)(i * x_multiplier) * sizeof(PixelData);
             }
 
             // Row start addresses use Width × 4 as the stride, which is the row length of a 32bpp
             // image.
             for (int y = 0; y < this.Height;y++)
             {
-                yoffset[y] = (long)pb + ((int)((double)y * y_multiplier) * source.Width * sizeof(PixelData));
+                yoffset[y] = (long)pb + ((int)(y * y_multiplier) * source.Width * sizeof(PixelData));
             }
 
-            int xval = this.Width;
-            int yval = this.Height;
-
-            for (int j = 0; j < yval; j++)
+            for (int j = 0; j < this.Height; j++)
             {
                 
                 long offset = yoffset[j];
-                for (int i = 0; i < xval; i++)
+                for (int i = 0; i < this.Width; i++)
                 {
                     
                     
@@ -201,7 +198,7 @@ namespace FastBitmap
 
             // pBase is null whenever the bitmap is unlocked, so this rejects use before
             // LockBitmap.
-            if (pBase == (byte *) 0)
+            if (pBase == null)
             {
                 throw new InvalidOperationException("Bitmap must be locked before calling InitCurrentPixel()");
 
